@@ -83,7 +83,7 @@ namespace Uploader
                         JObject jo = JObject.Parse(jsonText);
                         // The UID from the file becomes the client id. If UID is missing, the cast
                         // yields null, and every hit then fails IsValid because cid is required.
-                        gaController = new GAController("1", CEIP_Constants.sTrackingID, (string)jo["UserProfileManagement"]["UID"], CEIP_Constants.sCollectionURL, "");
+                        gaController = new GAController("1", CEIP_Constants.sTrackingID, (string)jo["UserProfileManagement"]["UID"], Environment.GetEnvironmentVariable("CEIP_COLLECTION_URL") ?? CEIP_Constants.sCollectionURL, "");
                     }
                     catch (Exception e)
                     {
