@@ -44,6 +44,15 @@ namespace Tests
         }
 
         [Fact]
+        public void SendEventToGA_KeepsReservedCharactersAndLeavesOutANullValue()
+        {
+            controller.SendEventToGA("R&D", "Size=Max", null, "1+1");
+
+            AssertHit(endpoint.Hits[0], "t", "event", "ec", "R&D", "ea", "Size=Max", "el", "1+1");
+            Assert.False(endpoint.Hits[0].ContainsKey("ev"));
+        }
+
+        [Fact]
         public void SendTransactionToGA_SendsTheTransactionHit()
         {
             controller.SendTransactionToGA("T-1", "Store", "12.5", "1", "2", "EUR");

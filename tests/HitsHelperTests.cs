@@ -47,6 +47,17 @@ namespace Tests
             Assert.Equal(new[] { "OS/Version=10.0", "OS/Edition=Server" }, Describe(log));
         }
 
+        [Fact]
+        public void RetreiveAllHits_ListSettingKeepsTheSectionsAfterIt()
+        {
+            string log = Log.Replace("\"ServiceActive\": \"1\"", "\"ServiceActive\": \"1\", \"ExclusionList\": [\"AppData\", \"Temp\"]");
+
+            string[] hits = Describe(log);
+
+            Assert.Equal("UPMSettings/ExclusionList=[\"AppData\",\"Temp\"]", hits[6]);
+            Assert.Equal("JitSupport/JitEnabled=1", hits.Last());
+        }
+
         [Theory]
         [InlineData("OS", "Edition", "&el=Server")]
         [InlineData("VDAInformation", "VDAVersion", "&el=7.41")]

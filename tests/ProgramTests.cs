@@ -65,9 +65,6 @@ namespace Tests
             Assert.Equal(135, RunMain(logPath, logPath));
             Assert.Equal(2, RunMain(logPath + ".missing"));
 
-            // Main never closes the event that it opened; collecting releases it.
-            GC.Collect();
-            GC.WaitForPendingFinalizers();
             Assert.Equal(2, RunMainOnLog(HitsHelperTests.Log));
 
             using (ServiceEvent(false))

@@ -33,6 +33,8 @@ namespace GA
             paramsValues[GAParameter.v] = Version;
             paramsValues[GAParameter.tid] = TrackedId;
             paramsValues[GAParameter.cid] = ClientId;
+            if (!string.IsNullOrEmpty(UserId))
+                paramsValues[GAParameter.uid] = UserId;
 
             return paramsValues;
         }

@@ -41,8 +41,14 @@ namespace GA
                 request.ContentLength = emptyFirstByte.Length;
 
                 Stream stream = request.GetRequestStream();
-                stream.Write(emptyFirstByte, 0, emptyFirstByte.Length);
-                stream.Close();
+                try
+                {
+                    stream.Write(emptyFirstByte, 0, emptyFirstByte.Length);
+                }
+                finally
+                {
+                    stream.Close();
+                }
 
                 try
                 {

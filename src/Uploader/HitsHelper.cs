@@ -53,7 +53,7 @@ namespace Uploader
                     // skipped.
                     if (!jProperty.ToString().Contains("{"))
                     {
-                        hitsList.Add(new HitsHelper("OS", jProperty.Name, (string)jProperty.Value));
+                        hitsList.Add(new HitsHelper("OS", jProperty.Name, SettingValue(jProperty.Value)));
                     }
                 }
 
@@ -62,7 +62,7 @@ namespace Uploader
                 {
                     if (!jProperty.ToString().Contains("{"))
                     {
-                        hitsList.Add(new HitsHelper("VDAInformation", jProperty.Name, (string)jProperty.Value));
+                        hitsList.Add(new HitsHelper("VDAInformation", jProperty.Name, SettingValue(jProperty.Value)));
                     }
                 }
 
@@ -72,7 +72,7 @@ namespace Uploader
                 {
                     if (!jProperty.ToString().Contains("{"))
                     {
-                        hitsList.Add(new HitsHelper("UPMSettings", jProperty.Name, (string)jProperty.Value));
+                        hitsList.Add(new HitsHelper("UPMSettings", jProperty.Name, SettingValue(jProperty.Value)));
                     }
                 }
 
@@ -84,7 +84,7 @@ namespace Uploader
                 {
                     if (!jProperty.ToString().Contains("{"))
                     {
-                        hitsList.Add(new HitsHelper("LogSetting", jProperty.Name, (string)jProperty.Value));
+                        hitsList.Add(new HitsHelper("LogSetting", jProperty.Name, SettingValue(jProperty.Value)));
                     }
                 }
 
@@ -93,7 +93,7 @@ namespace Uploader
                 {
                     if (!jProperty.ToString().Contains("{"))
                     {
-                        hitsList.Add(new HitsHelper("CrossPlatform", jProperty.Name, (string)jProperty.Value));
+                        hitsList.Add(new HitsHelper("CrossPlatform", jProperty.Name, SettingValue(jProperty.Value)));
                     }
                 }
 
@@ -102,7 +102,7 @@ namespace Uploader
                 {
                     if (!jProperty.ToString().Contains("{"))
                     {
-                        hitsList.Add(new HitsHelper("UpmEnvironmentDefaults", jProperty.Name, (string)jProperty.Value));
+                        hitsList.Add(new HitsHelper("UpmEnvironmentDefaults", jProperty.Name, SettingValue(jProperty.Value)));
                     }
                 }
 
@@ -111,7 +111,7 @@ namespace Uploader
                 {
                     if (!jProperty.ToString().Contains("{"))
                     {
-                        hitsList.Add(new HitsHelper("JitSupport", jProperty.Name, (string)jProperty.Value));
+                        hitsList.Add(new HitsHelper("JitSupport", jProperty.Name, SettingValue(jProperty.Value)));
                     }
                 }
 
@@ -123,6 +123,15 @@ namespace Uploader
             }
 
             return hitsList;
+        }
+
+        /// <summary>
+        /// A list-type setting is sent as its compact JSON text, because casting an array to
+        /// string throws. Every other value is cast to string.
+        /// </summary>
+        private static string SettingValue(JToken value)
+        {
+            return value is JArray ? value.ToString(Newtonsoft.Json.Formatting.None) : (string)value;
         }
 
         /// <summary>

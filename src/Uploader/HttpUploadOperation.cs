@@ -94,6 +94,7 @@ namespace Uploader
                     if (response != null)
                     {
                         Trace.WriteLine("[UpmCeipSender]HTTP Status Code: " + (int)response.StatusCode);
+                        response.Close();
                     }
                 }
             }

@@ -128,6 +128,10 @@ namespace Uploader
                 Trace.WriteLine($"[UpmCeipSender]-Main, failed with an exception [{exception.ToString()}].");
                 nRet = 1;
             }
+            finally
+            {
+                ceipEvent?.Dispose();
+            }
 
             return nRet;
         }

@@ -58,8 +58,8 @@ namespace GA.Hits
         private string GetParametersURLPath()
         {
             // Builds a string such as "&v=1&t=event". The leading "&" stays, because TrimEnd only
-            // trims the end. A null value throws a NullReferenceException from ToString.
-            return parameters.Aggregate("", (data, next) => string.Format("{0}&{1}={2}", data, next.Key, Uri.EscapeUriString(next.Value.ToString()))).TrimEnd('&');  
+            // trims the end. A parameter whose value is null is left out.
+            return parameters.Where(x => x.Value != null).Aggregate("", (data, next) => string.Format("{0}&{1}={2}", data, next.Key, Uri.EscapeDataString(next.Value.ToString()))).TrimEnd('&');  
         }
 
         private bool IsValidHit()
