@@ -23,16 +23,11 @@ namespace Tests
         }
 
         /// <summary>
-        /// The service's named event, set or reset whether it was just created or still open.
+        /// The service's named event, created signaled or not.
         /// </summary>
         private static EventWaitHandle ServiceEvent(bool signaled)
         {
-            EventWaitHandle serviceEvent = new EventWaitHandle(signaled, EventResetMode.ManualReset, HostService.EventName);
-            if (signaled)
-                serviceEvent.Set();
-            else
-                serviceEvent.Reset();
-            return serviceEvent;
+            return new EventWaitHandle(signaled, EventResetMode.ManualReset, HostService.EventName);
         }
 
         private int RunMainOnLog(string log)
