@@ -37,13 +37,13 @@ namespace GA
                 request.Method = "POST";
 
                 // Create POST data to send
-                Byte[] emptyFirstByte = System.Text.Encoding.UTF8.GetBytes(hit.ParameterURLPath);
-                request.ContentLength = emptyFirstByte.Length;
+                Byte[] postData = System.Text.Encoding.UTF8.GetBytes(hit.ParameterURLPath);
+                request.ContentLength = postData.Length;
 
                 Stream stream = request.GetRequestStream();
                 try
                 {
-                    stream.Write(emptyFirstByte, 0, emptyFirstByte.Length);
+                    stream.Write(postData, 0, postData.Length);
                 }
                 finally
                 {
@@ -109,14 +109,14 @@ namespace GA
         public void SendTransactionToGA(string transactionId, string affiliation, string revenue,
             string shipping, string tax, string currencyCode)
         {
-            GATransaction gaEvent = new GATransaction(Config);
-            gaEvent.SetParameter(GAParameter.ti, transactionId);
-            gaEvent.SetParameter(GAParameter.ta, affiliation);
-            gaEvent.SetParameter(GAParameter.tr, revenue);
-            gaEvent.SetParameter(GAParameter.ts, shipping);
-            gaEvent.SetParameter(GAParameter.tt, tax);
-            gaEvent.SetParameter(GAParameter.cu, currencyCode);
-            SendData(gaEvent);
+            GATransaction gaTransaction = new GATransaction(Config);
+            gaTransaction.SetParameter(GAParameter.ti, transactionId);
+            gaTransaction.SetParameter(GAParameter.ta, affiliation);
+            gaTransaction.SetParameter(GAParameter.tr, revenue);
+            gaTransaction.SetParameter(GAParameter.ts, shipping);
+            gaTransaction.SetParameter(GAParameter.tt, tax);
+            gaTransaction.SetParameter(GAParameter.cu, currencyCode);
+            SendData(gaTransaction);
         }
 
         /// <summary>
@@ -124,9 +124,9 @@ namespace GA
         /// </summary>
         public void SendTransactionToGA(Dictionary<GAParameter, object> parameters)
         {
-            GATransaction gaEvent = new GATransaction(Config);
-            gaEvent.SetParameters(parameters);
-            SendData(gaEvent);
+            GATransaction gaTransaction = new GATransaction(Config);
+            gaTransaction.SetParameters(parameters);
+            SendData(gaTransaction);
         }
     }
 }

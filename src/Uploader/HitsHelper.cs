@@ -140,20 +140,20 @@ namespace Uploader
         /// </summary>
         public IGaHit ConvertToHit(HitsHelper data, GAConfiguration config)
         {
-            GAEvent gaHits = new GAEvent(config);
-            gaHits.SetParameter(GAParameter.ec, data.EventCatgory);
-            gaHits.SetParameter(GAParameter.ea, data.EventAction);
+            GAEvent gaEvent = new GAEvent(config);
+            gaEvent.SetParameter(GAParameter.ec, data.EventCatgory);
+            gaEvent.SetParameter(GAParameter.ea, data.EventAction);
 
             // "OS" data, "UPMVersion", "VDAVersion" and "MaxLogSize" go to the Event Label parameter, all the others go to the Event Value parameter.
             if (data.EventCatgory.Equals("OS") ||
                 data.EventAction.Equals("VDAVersion") ||
                 data.EventAction.Equals("UPMVersion") ||
                 data.EventAction.Equals("MaxLogSize"))
-                gaHits.SetParameter(GAParameter.el, data.EventValue);
+                gaEvent.SetParameter(GAParameter.el, data.EventValue);
             else
-            gaHits.SetParameter(GAParameter.ev, data.EventValue);
+            gaEvent.SetParameter(GAParameter.ev, data.EventValue);
 
-            return gaHits;
+            return gaEvent;
         }
     }
 }
