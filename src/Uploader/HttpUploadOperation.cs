@@ -62,14 +62,13 @@ namespace Uploader
                 return new Dictionary<string, object>();
             }
 
-            var usParameters = parameters;
-            var jsonStr = Encoding.UTF8.GetBytes(usParameters);
+            var jsonBytes = Encoding.UTF8.GetBytes(parameters);
             // The length is taken in UTF-8 bytes, not characters, so multi-byte text still matches
             // the body written below.
-            request.ContentLength = jsonStr.Length;
+            request.ContentLength = jsonBytes.Length;
             using (var requestStream = request.GetRequestStream())
             {
-                requestStream.Write(jsonStr, 0, jsonStr.Length);
+                requestStream.Write(jsonBytes, 0, jsonBytes.Length);
             }
 
             try
