@@ -53,7 +53,7 @@ namespace Uploader
         public int DoUploadTuple(string parameters)
         {
             StringBuilder urlBuilder = new StringBuilder(this.siteBaseUrl);
-            urlBuilder.Append(string.Format("/tuple/"));
+            urlBuilder.Append("/tuple/");
             string traceOutput;
 
             var response = new Dictionary<string, object>();
@@ -76,9 +76,7 @@ namespace Uploader
 
                 if (sendFailure == 0)
                     break;
-                // The literal 2 matches max_retry_times - 1; if the retry count changes, this must
-                // change too, or the "abort" message goes out on the wrong attempt.
-                if (retry < 2)
+                if (retry < max_retry_times - 1)
                 {
                     traceOutput = string.Format("[UpmCeipSender]failed to send tuple data to {0}, retry again.", urlBuilder.ToString());
                     Trace.WriteLine(traceOutput);
